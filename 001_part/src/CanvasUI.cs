@@ -1,0 +1,6 @@
+public class CanvasUI : Singleton<CanvasUI>
+{
+    public TextCounter collectCounter;
+    public TextCounter scoreCounter;
+    public TextCounter timeCounter;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DriftCam : MonoBehaviour
+{
+    public Transform target;
+}

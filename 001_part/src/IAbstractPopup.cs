@@ -1,0 +1,4 @@
+public interface IAbstractPopup
+{
+    void Open();
+}

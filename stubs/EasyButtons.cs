@@ -1,0 +1,5 @@
+// Stand-in for EasyButtons.
+namespace EasyButtons
+{
+	public class ButtonAttribute : System.Attribute { }
+}
