@@ -90,6 +90,7 @@ public class GameTests
 		DoesNotContain("CREATING", Run("wait 1", "GameController.DebugSwichDayNight", "GameController.LoadMenu", "wait 2"));
 		Equal("Night", RenderSettings.skybox.name);
 		Equal(FindObjectOfType<VehicleController>().transform, FindObjectOfType<DriftCam>().target);
+		Contains("Play Win", Run("LocationType.CheatWinLevel", "wait 5.1"));
 	}
 
 	[Fact]

@@ -394,6 +394,7 @@ public class GameController : Singleton<GameController>
 
     void CheatWinLevel()
     {
+        WinGame();
     }
 
     void OnValidate()
