@@ -39,7 +39,7 @@ public class GameTests
 		Equal(RenderSettings.skybox.name == "Night", car.HeadLightsOn);
 		EndsWith("Drift: 60 | Score: 0 | Time: 0:59\n", Run("Car.speed 60", "Car.steerInput 1", "wait 1"));
 		EndsWith("Drift: 0 | Score: 60 | Time: 0:58\n", Run("Car.steerInput 0", "wait 1"));
-		Run("wait 49");
+		Run("wait 47.3");
 		NotEqual(Run("wait 0.5").Contains("Time"), Run("wait 0.5").Contains("Time"));
 		var end = Run("wait 15");
 		Once("Play Win", end);

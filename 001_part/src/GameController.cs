@@ -264,8 +264,8 @@ public class GameController : Singleton<GameController>
         // The value is polled each frame. Publish().RefCount() shares that one poll among all the
         // subscribers below.
         var timeStatistic = ObserveExtensions.ObserveEveryValueChanged(this, x => x.timeRace).Publish().RefCount();
-        var isLoseMatch = timeStatistic.Where(x => x <= magicInt).Select(_ => true).Skip(1);
-        var isWinMatch = timeStatistic.Where(x => x > magicInt).Select(_ => false).Skip(1);
+        var isLoseMatch = timeStatistic.Where(x => x <= magicInt).Select(_ => true);
+        var isWinMatch = timeStatistic.Where(x => x > magicInt).Select(_ => false);
 
         // This is true while 10 or fewer seconds remain. DistinctUntilChanged toggles the blink
         // only when that threshold is crossed.
