@@ -171,12 +171,12 @@ public class GameController : Singleton<GameController>
             loadingBar = Instantiate(localGameData.loadingBar.gameObject, saverGameData.transform).GetComponent<LoadingIndicatorBar>();
             loadingBar.Title = "CREATING WORLD";
 
-            var playerNumChooiceScene =
+            var locationScene =
                 (LocalGameData.ScenesType)((int)typeLocation == 0
                     ? LocalGameData.ScenesType.Location00
                     : LocalGameData.ScenesType.Location01);
             // The location is loaded additively so this scene stays loaded.
-            await SceneManager.LoadSceneAsync(localGameData.GetSceneNameOf(playerNumChooiceScene), LoadSceneMode.Additive)
+            await SceneManager.LoadSceneAsync(localGameData.GetSceneNameOf(locationScene), LoadSceneMode.Additive)
                 .ConfigureAwait(new Progress<float>(x => { loadingBar.Set(x); }));
         }
         // The bar is destroyed on the next frame. The Where skips this when no bar was created.
@@ -215,9 +215,9 @@ public class GameController : Singleton<GameController>
 
         if (saverGameData)
         {
-            var tmpVehicles = saverGameData.gameData.vehicles[saverGameData.gameData.currentVehicle.Value];
-            player.Init(cam, tmpVehicles.speed, tmpVehicles.handling, tmpVehicles.acceleration, tmpVehicles.braking);
-            tmpVehicles = null;
+            var vehicle = saverGameData.gameData.vehicles[saverGameData.gameData.currentVehicle.Value];
+            player.Init(cam, vehicle.speed, vehicle.handling, vehicle.acceleration, vehicle.braking);
+            vehicle = null;
         }
         else
         {
@@ -260,16 +260,16 @@ public class GameController : Singleton<GameController>
 
     private void SetupWinLoseAction()
     {
-        var magicInt = 10;
+        var warningSeconds = 10;
         // The value is polled each frame. Publish().RefCount() shares that one poll among all the
         // subscribers below.
-        var timeStatistic = ObserveExtensions.ObserveEveryValueChanged(this, x => x.timeRace).Publish().RefCount();
-        var isLoseMatch = timeStatistic.Where(x => x <= magicInt).Select(_ => true);
-        var isWinMatch = timeStatistic.Where(x => x > magicInt).Select(_ => false);
+        var timeLeft = ObserveExtensions.ObserveEveryValueChanged(this, x => x.timeRace).Publish().RefCount();
+        var warningOn = timeLeft.Where(x => x <= warningSeconds).Select(_ => true);
+        var warningOff = timeLeft.Where(x => x > warningSeconds).Select(_ => false);
 
         // This is true while 10 or fewer seconds remain. DistinctUntilChanged toggles the blink
         // only when that threshold is crossed.
-        var isWarningTime = isLoseMatch.Merge(isWinMatch)
+        var isWarningTime = warningOn.Merge(warningOff)
             .DistinctUntilChanged();
 
         isWarningTime.Subscribe(x =>
@@ -277,10 +277,10 @@ public class GameController : Singleton<GameController>
             canvasUI.timeCounter.ColorBlink = x;
         }).AddTo(this);
 
-        timeStatistic.Subscribe(x => canvasUI.timeCounter.SetAsTime(x)).AddTo(this);
+        timeLeft.Subscribe(x => canvasUI.timeCounter.SetAsTime(x)).AddTo(this);
 
         // Running out of time counts as a win. Take(1) makes sure WinGame fires only once.
-        timeStatistic.Where(x => x == 0).Take(1).Subscribe(x =>
+        timeLeft.Where(x => x == 0).Take(1).Subscribe(x =>
         {
             WinGame();
         }).AddTo(this);
