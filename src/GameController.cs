@@ -125,7 +125,7 @@ public class GameController : Singleton<GameController>
     [EasyButtons.Button]
     void DebugSwichDayNight()
     {
-        typeLocation = ((int)typeLocation == 0 ? TypeLocation.Night : TypeLocation.Day);
+        typeLocation = typeLocation == TypeLocation.Day ? TypeLocation.Night : TypeLocation.Day;
         var settings = settingsTypeLocation.Where(x => x.typeLocation == typeLocation).FirstOrDefault();
         SetRenderSettings(settings);
     }
@@ -172,9 +172,9 @@ public class GameController : Singleton<GameController>
             loadingBar.Title = "CREATING WORLD";
 
             var locationScene =
-                (LocalGameData.ScenesType)((int)typeLocation == 0
+                typeLocation == TypeLocation.Day
                     ? LocalGameData.ScenesType.Location00
-                    : LocalGameData.ScenesType.Location01);
+                    : LocalGameData.ScenesType.Location01;
             // The location is loaded additively so this scene stays loaded.
             await SceneManager.LoadSceneAsync(localGameData.GetSceneNameOf(locationScene), LoadSceneMode.Additive)
                 .ConfigureAwait(new Progress<float>(x => { loadingBar.Set(x); }));
@@ -217,7 +217,6 @@ public class GameController : Singleton<GameController>
         {
             var vehicle = saverGameData.gameData.vehicles[saverGameData.gameData.currentVehicle.Value];
             player.Init(cam, vehicle.speed, vehicle.handling, vehicle.acceleration, vehicle.braking);
-            vehicle = null;
         }
         else
         {
@@ -263,7 +262,7 @@ public class GameController : Singleton<GameController>
         var warningSeconds = 10;
         // The value is polled each frame. Publish().RefCount() shares that one poll among all the
         // subscribers below.
-        var timeLeft = ObserveExtensions.ObserveEveryValueChanged(this, x => x.timeRace).Publish().RefCount();
+        var timeLeft = this.ObserveEveryValueChanged(x => x.timeRace).Publish().RefCount();
         var warningOn = timeLeft.Where(x => x <= warningSeconds).Select(_ => true);
         var warningOff = timeLeft.Where(x => x > warningSeconds).Select(_ => false);
 
